@@ -858,6 +858,7 @@ namespace WpfMazeGenerator
 
         void EmitEndpoints()
         {
+            _MazeShape.SetEndpoints(ref _Start, ref _Finis);
             if (_RenderCanvas == null)
             {
                 return;
@@ -877,9 +878,6 @@ namespace WpfMazeGenerator
             r_finis.Fill = System.Windows.Media.Brushes.Red;
             int cellMarginX = UnitX >= 10 ? (int)(UnitX / 10) : 0;
             int cellMarginY = UnitY >= 10 ? (int)(UnitY / 10) : 0;
-
-
-            _MazeShape.SetEndpoints(ref _Start, ref _Finis);
 
             int l = (int)(_RenderCanvas.Width * ((double)_Start.X / (double)_Width));
             int t = (int)(_RenderCanvas.Height * ((double)_Start.Y / (double)_Height));

@@ -48,6 +48,8 @@ namespace WpfMazeGenerator
 				var a = new About { Updater = _Updater };
 				a.ShowDialog();
 			}
+			else
+				key.Close();
 		}
 
 		private void FillComboBox1()
