@@ -174,7 +174,7 @@ namespace WpfMazeGenerator
             _CellWidthInPix = _RenderCanvas.Width / _Width;
             _MazeShape = MazeShapeFactory.Create(_Flavor, this, _RenderCanvas.Width, _RenderCanvas.Height);
 
-            System.Windows.Rect b = MazeGeometry.GetRenderBounds(new System.Windows.Media.Pen());
+            MazeGeometry.GetRenderBounds(new System.Windows.Media.Pen());
 
             OnVisitCell += RenderCell;
         }
@@ -621,8 +621,6 @@ namespace WpfMazeGenerator
 
         private CompassDirection[] FigureDirectionssToTry(int x, int y)
         {
-            Cell c = _Cells[x, y];
-
             // The direction arrays returns the following NSWE directions, in this boundary order:
             //                3201
             //                2 0
@@ -717,7 +715,6 @@ namespace WpfMazeGenerator
 
             // append this this to the solution path segments
             Cell c = _Cells[x, y];
-            System.Windows.Media.LineSegment cs = c.PathSegment;
             int l = (int)(_RenderCanvas.Width * ((double)x / (double)_Width) + UnitX / 2);
             int t = (int)(_RenderCanvas.Height * ((double)y / (double)_Height) + UnitY / 2);
 
@@ -838,7 +835,7 @@ namespace WpfMazeGenerator
             {
                 if (_UnitX == -1)
                 {
-                    _UnitX = (double)_RenderCanvas.Width / _Width;
+                    _UnitX = _RenderCanvas.Width / _Width;
                 }
                 return _UnitX;
             }
@@ -850,7 +847,7 @@ namespace WpfMazeGenerator
             {
                 if (_UnitY == -1)
                 {
-                    _UnitY = (double)_RenderCanvas.Height / _Height;
+                    _UnitY = _RenderCanvas.Height / _Height;
                 }
                 return _UnitY;
             }

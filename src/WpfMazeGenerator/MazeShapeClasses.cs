@@ -389,7 +389,7 @@ namespace WpfMazeGenerator
                 eg.RadiusX = _Width / 2;
                 eg.RadiusY = _Height / 2;
 
-                _G = eg as Geometry;
+                _G = eg;
             }
 
             return _G;
@@ -457,7 +457,7 @@ namespace WpfMazeGenerator
             for (Start.X = 0; Start.X < _M._Width / 4;
                 ++Start.X)
             {
-                for (Start.Y = 0; Start.Y < (int)(_M._Height / 2) && !Done;
+                for (Start.Y = 0; Start.Y < _M._Height / 2 && !Done;
                     ++Start.Y)
                 {
                     // Make sure this cell is within the bounds of the maze
@@ -584,7 +584,7 @@ namespace WpfMazeGenerator
                         LineSegsEndPts[eachline * 2],
                         LineSegsEndPts[eachline * 2 + 1]);
 
-                    PSC.Add(EachLine[eachline] as PathSegment);
+                    PSC.Add(EachLine[eachline]);
                 }
                 
                 // Convert our list to one usable by PathFigure

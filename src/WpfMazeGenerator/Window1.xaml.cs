@@ -31,7 +31,7 @@ namespace WpfMazeGenerator
 			VerifyVersion();
 
 			_Updater = new AppUpdater.SimpleAppUpdater(_MyManifestUrl);
-			var result = _Updater.Startup(App.CommandLineArgs);
+			_Updater.Startup(App.CommandLineArgs);
 			FillComboBox1();
 			this.Title = this.Title + " v" + _Updater.AppCurrentVersion;
 		}
@@ -96,7 +96,7 @@ namespace WpfMazeGenerator
 			// wipe out the existing maze.
 			canvas1.Children.Clear();
 
-			m = new MazeModel((MazeShapeEnum)((int) comboBox1.SelectedIndex), c, c, canvas1);
+			m = new MazeModel((MazeShapeEnum)comboBox1.SelectedIndex, c, c, canvas1);
 			m.Generate((checkBox1.IsChecked.HasValue) ? checkBox1.IsChecked.Value : false);
 			this.Cursor = save;
 
