@@ -549,7 +549,7 @@ namespace WpfMazeGenerator
             //                1302
             //                0231
 
-            CompassDirection[] dirs = FigureDirectionssToTry(x, y);
+            CompassDirection[] dirs = FigureDirectionsToTry(x, y);
 
             for (int d = 0; d < dirs.Length; d++)
             {
@@ -619,7 +619,7 @@ namespace WpfMazeGenerator
         }
 
 
-        private CompassDirection[] FigureDirectionssToTry(int x, int y)
+        private CompassDirection[] FigureDirectionsToTry(int x, int y)
         {
             // The direction arrays returns the following NSWE directions, in this boundary order:
             //                3201

@@ -227,7 +227,7 @@ namespace WpfMazeGenerator
 			sec = new Section();
 			fd.Blocks.Add(sec);
 
-			string norm = string.Format("created {0}", DateTime.Now.ToString("dddd, MMM d, yyyy"));
+			string created = string.Format("created {0}", DateTime.Now.ToString("dddd, MMM d, yyyy"));
 
 			var footerTable = new Table();
 			footerTable.CellSpacing = 0.0;
@@ -239,7 +239,7 @@ namespace WpfMazeGenerator
 			row.FontSize = 12.0;
 			row.FontFamily = new FontFamily("Century Gothic");
 
-			p = new Paragraph(new Run(norm));
+			p = new Paragraph(new Run(created));
 			p.TextAlignment = System.Windows.TextAlignment.Left;
 			cell = new TableCell(p);
 			cell.Padding = new Thickness(0.0);

@@ -82,29 +82,29 @@ namespace AppUpdater.HttpDownloader
 
 	public class DownloadItemEventArgs : System.EventArgs
 	{
-		private DownloadItem manifestInEventsArgs;
+		private DownloadItem downloadItem;
 
-		public DownloadItemEventArgs(DownloadItem manifest)
+		public DownloadItemEventArgs(DownloadItem item)
 		{
-			this.manifestInEventsArgs = manifest;
+			this.downloadItem = item;
 		}
 
-		public DownloadItem DownloadItem { get { return manifestInEventsArgs; } }
+		public DownloadItem DownloadItem { get { return downloadItem; } }
 	}
 
 	/// <summary>
-	/// Custom event argument that contains informations on errors and the manifest associated to it.
+	/// Custom event argument that contains informations on errors and the download item associated to it.
 	/// </summary>
 	public class DownloadItemErrorEventArgs : DownloadItemEventArgs
 	{
-		private System.Exception exceptionContainedInManifestErrorEventArgs;
+		private System.Exception exception;
 		
-		public DownloadItemErrorEventArgs(DownloadItem manifest, System.Exception exception):base(manifest)
+		public DownloadItemErrorEventArgs(DownloadItem item, System.Exception exception):base(item)
 		{
-			this.exceptionContainedInManifestErrorEventArgs = exception;
+			this.exception = exception;
 		}
 		
-		public System.Exception Exception { get { return exceptionContainedInManifestErrorEventArgs; } }		
+		public System.Exception Exception { get { return exception; } }		
 	}
 
 	public class DownloadProgressEventArgs : BaseDownloadProgressEventArgs
